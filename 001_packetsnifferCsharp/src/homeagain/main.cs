@@ -10,6 +10,7 @@ using Tamir.IPLib.Packets;
 using IpHlpApidotnet;
 using System.Net;
 using System.Data.SqlServerCe;
+using packetsnifferCsharp;
 
 namespace homeagain
 {
@@ -1072,14 +1073,15 @@ namespace homeagain
         }
 
         /// <summary>
-        /// Starting a capture minimizes and hides the window; this brings it back. A window that is
-        /// hidden but not minimized is not restored here.
+        /// Starting a capture minimizes and hides the window; this brings it back. A window manager
+        /// may refuse to minimize a window without a control box (IceWM does), so a hidden window
+        /// is restored too.
         /// </summary>
         private void icoHomeagain_MouseDoubleClick(object sender, MouseEventArgs e)
         {
             // if the program is minimized, open it back up when the user
             // double clicks the tray icon.
-            if (FormWindowState.Minimized == this.WindowState)
+            if (FormWindowState.Minimized == this.WindowState || !this.Visible)
             {
                 this.Show();
                 this.WindowState = FormWindowState.Normal;

@@ -29,7 +29,7 @@ namespace packetsnifferCsharp
         {
             InitializeComponent();
 
-            String s = Version.GetVersionString();
+            String s = Tamir.IPLib.Version.GetVersionString();
             lblversion.Text = s;
 
             if (devices.Count < 1)

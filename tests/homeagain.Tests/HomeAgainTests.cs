@@ -1,0 +1,177 @@
+using System.Data;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Windows.Forms;
+using homeagain.Properties;
+using Xunit;
+
+namespace homeagain.Tests
+{
+    public class HomeAgainTests
+    {
+        private static main Start()
+        {
+            main form = new main();
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        [Fact]
+        public void StartLoadsTheProcessTableFromTheLocalDatabase()
+        {
+            Forms.Run(() =>
+            {
+                Forms.Local("INSERT INTO process VALUES ('editor', 'Alert')");
+                main form = Start();
+                processDataSet processes = Forms.Get<processDataSet>(form, "processDataSet");
+                Assert.Equal("Alert", processes.process.FindByprocname("editor")["action"]);
+            });
+        }
+
+        [Fact]
+        public void SettingsSaveStoresThePanelAndAReopenedPanelShowsIt()
+        {
+            Forms.Run(() =>
+            {
+                int loopback = Forms.Loopback();
+                main form = Start();
+                Forms.Click(form, "cmdConfigure");
+                Forms.Get<ComboBox>(form, "cmbDeviceList").SelectedIndex = loopback;
+                Forms.Get<CheckBox>(form, "chkUpload").Checked = true;
+                Forms.Get<CheckBox>(form, "chkDownload").Checked = false;
+                Forms.Get<TextBox>(form, "txtUsername").Text = "alice";
+                Forms.Get<TextBox>(form, "txtPassword").Text = "secret";
+                Forms.Click(form, "btnSaveConfig");
+                Forms.Click(form, "cmdConfigure");
+                Settings.Default.Reload();
+                Assert.Equal(loopback, Settings.Default.curdevice);
+                Assert.True(Settings.Default.uploadrules);
+                Assert.False(Settings.Default.downloadrules);
+                Assert.Equal("alice", Settings.Default.username);
+
+                Forms.Click(form, "cmdConfigure");
+                Assert.Equal(loopback, Forms.Get<ComboBox>(form, "cmbDeviceList").SelectedIndex);
+                Assert.True(Forms.Get<CheckBox>(form, "chkUpload").Checked);
+                Assert.Equal("secret", Forms.Get<TextBox>(form, "txtPassword").Text);
+                Forms.Click(form, "btnCancelConfig");
+                Assert.Equal("alice", Settings.Default.username);
+            });
+        }
+
+        /// <summary>
+        /// I'm Away, traffic on 127.0.0.1, the tray icon's double-click, I'm Back.
+        /// </summary>
+        private static int[] Capture(main form)
+        {
+            Settings.Default.curdevice = Forms.Loopback();
+            Forms.Click(form, "cmdCapture");
+            Assert.False(form.Visible, string.Join("|", Forms.Messages));
+            packetsDataSet packets = Forms.Get<packetsDataSet>(form, "packetsDataSet");
+            TcpClient[] connection = Forms.Traffic();
+            Assert.True(Forms.WaitFor(() => packets.packetinfo.Rows.Count >= 4), "rows " + packets.packetinfo.Rows.Count);
+            form.GetType().GetMethod("icoHomeagain_MouseDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(form, new object[] { null, null });
+            Assert.True(form.Visible, "state " + form.WindowState);
+            Forms.Click(form, "cmdCapture");
+            int[] ports = { ((IPEndPoint)connection[0].Client.LocalEndPoint).Port, ((IPEndPoint)connection[1].Client.LocalEndPoint).Port };
+            connection[0].Close();
+            connection[1].Close();
+            Assert.Equal("I'm Away", Forms.Get<Button>(form, "cmdCapture").Text);
+            return ports;
+        }
+
+        [Fact]
+        public void AwayAndBackStoresThePacketsAndTheirProcess()
+        {
+            Forms.Run(() =>
+            {
+                main form = Start();
+                int[] ports = Capture(form);
+                string me = Process.GetCurrentProcess().ProcessName;
+                Assert.True((long)Forms.Local("SELECT COUNT(*) FROM packetinfo WHERE sourceip = '127.0.0.1' AND destinationip = '127.0.0.1' AND process = '" + me + "'") >= 4);
+                // 100 bytes from client to server: 14 Ethernet, 20 IP and 32 TCP header bytes on lo.
+                Assert.Equal(1L, Forms.Local("SELECT COUNT(*) FROM packetinfo WHERE packetlength = 166 AND soureport = " + ports[0] + " AND destinationport = " + ports[1]));
+                Assert.Equal("No Action", Forms.Local("SELECT action FROM process WHERE procname = '" + me + "'"));
+            });
+        }
+
+        [Fact]
+        public void CaptureKeepsTheActionChosenForAKnownProcess()
+        {
+            Forms.Run(() =>
+            {
+                string me = Process.GetCurrentProcess().ProcessName;
+                Forms.Local("INSERT INTO process VALUES ('" + me + "', 'Ignore')");
+                main form = Start();
+                Capture(form);
+                Assert.Equal("Ignore", Forms.Local("SELECT action FROM process WHERE procname = '" + me + "'"));
+                Assert.Equal(1L, Forms.Local("SELECT COUNT(*) FROM process"));
+            });
+        }
+
+        [Fact]
+        public void AnalyzeSaveKeepsTheChosenActionAcrossARestart()
+        {
+            Forms.Run(() =>
+            {
+                Settings.Default.uploadrules = false;
+                Forms.Local("INSERT INTO process VALUES ('browser', 'No Action')");
+                main form = Start();
+                Forms.Click(form, "cmdAnalyze");
+                DataGridView grid = Forms.Get<DataGridView>(form, "dgvAnalyzePanel");
+                grid.Rows[0].Cells[1].Value = "Alert";
+                Forms.Click(form, "cmdSave");
+                Assert.Equal("Alert", Forms.Local("SELECT action FROM process WHERE procname = 'browser'"));
+                form.Close();
+
+                main restarted = Start();
+                Assert.Equal("Alert", Forms.Get<processDataSet>(restarted, "processDataSet").process.FindByprocname("browser")["action"]);
+            });
+        }
+
+        [Fact]
+        public void ViewOpensTheTrafficWindowWithTheStoredPackets()
+        {
+            Forms.Run(() =>
+            {
+                Forms.Local("INSERT INTO packetinfo VALUES ('2026-01-02 03:04:05', 60, '127.0.0.1', 5000, '127.0.0.1', 80, 'a', 'b', 'curl')");
+                main form = Start();
+                Forms.Click(form, "cmdView");
+                packetsnifferCsharp.form1 view = Forms.Get<packetsnifferCsharp.form1>(form, "frm_showdata");
+                Assert.True(view.Visible);
+                DataGridView grid = Forms.Get<DataGridView>(view, "dgvPacketTable");
+                Assert.Equal(1, grid.Rows.Count);
+                Assert.Equal(80, grid.Rows[0].Cells[4].Value);
+            });
+        }
+
+        [Fact]
+        public void CaptureAndPanelsRefuseWhatTheyCannotDo()
+        {
+            Forms.Run(() =>
+            {
+                main form = Start();
+                Settings.Default.curdevice = -1;
+                Forms.Click(form, "cmdCapture");
+                Settings.Default.curdevice = 99;
+                Forms.Click(form, "cmdCapture");
+                Forms.Click(form, "cmdConfigure");
+                Forms.Click(form, "cmdAnalyze");
+                Forms.Click(form, "cmdCapture");
+                Forms.Click(form, "cmdConfigure");
+                Forms.Click(form, "cmdAnalyze");
+                Forms.Click(form, "cmdConfigure");
+                Assert.True(Forms.WaitFor(() => Forms.Messages.Count == 6));
+                Assert.StartsWith("ERR-D04", Forms.Messages[0]);
+                Assert.StartsWith("ERR-D02", Forms.Messages[1]);
+                Assert.StartsWith("ERR-D05", Forms.Messages[2]);
+                Assert.StartsWith("Before analyzing, please finish configuring", Forms.Messages[3]);
+                Assert.StartsWith("Before capturing, please finish configuring", Forms.Messages[4]);
+                Assert.StartsWith("Before configuring your settings", Forms.Messages[5]);
+                Assert.Equal("I'm Away", Forms.Get<Button>(form, "cmdCapture").Text);
+            });
+        }
+    }
+}
