@@ -1,0 +1,51 @@
+using System.Net;
+using System.Threading;
+using System.Net.Sockets;
+using System.Windows.Forms;
+using packetsnifferCsharp;
+using Xunit;
+
+namespace homeagain.Tests
+{
+    public class TrafficWindowTests
+    {
+        [Fact]
+        public void CaptureAddsARowPerPacketOfTheChosenAdapterUntilStop()
+        {
+            Forms.Run(() =>
+            {
+                form1 window = new form1();
+                window.Show();
+                Application.DoEvents();
+                Assert.StartsWith(Tamir.IPLib.Version.GetVersionString(), Forms.Get<Label>(window, "lblversion").Text);
+                Forms.Get<ComboBox>(window, "cmbDeviceList").SelectedIndex = Forms.Loopback();
+                Forms.Click(window, "cmdCapture");
+                homeagain.packetsDataSet packets = Forms.Get<homeagain.packetsDataSet>(window, "packetsDataSet");
+                TcpClient[] connection = Forms.Traffic();
+                int port = ((IPEndPoint)connection[1].Client.LocalEndPoint).Port;
+                Assert.True(Forms.WaitFor(() => packets.packetinfo.Select("destinationport = " + port + " AND packetlength = 166").Length == 1));
+                Forms.Click(window, "cmdStop");
+                int rows = packets.packetinfo.Rows.Count;
+                connection[0].Close();
+                connection[1].Close();
+                Thread.Sleep(500);
+                Application.DoEvents();
+                Assert.Equal(rows, packets.packetinfo.Rows.Count);
+                Assert.Equal("127.0.0.1", packets.packetinfo.Rows[0]["sourceip"]);
+            });
+        }
+
+        [Fact]
+        public void CaptureWithoutAChosenAdapterIsRefused()
+        {
+            Forms.Run(() =>
+            {
+                form1 window = new form1();
+                window.Show();
+                Forms.Click(window, "cmdCapture");
+                Assert.True(Forms.WaitFor(() => Forms.Messages.Count == 1));
+                Assert.StartsWith("ERR-D02", Forms.Messages[0]);
+            });
+        }
+    }
+}
