@@ -31,6 +31,17 @@ namespace homeagain.Tests
         }
 
         [Fact]
+        public void QuitClosesHomeAgain()
+        {
+            Forms.Run(() =>
+            {
+                main form = Start();
+                Forms.Click(form, "cmdExit");
+                Assert.True(form.IsDisposed);
+            });
+        }
+
+        [Fact]
         public void SettingsSaveStoresThePanelAndAReopenedPanelShowsIt()
         {
             Forms.Run(() =>
@@ -73,7 +84,7 @@ namespace homeagain.Tests
             Assert.True(Forms.WaitFor(() => packets.packetinfo.Rows.Count >= 4), "rows " + packets.packetinfo.Rows.Count);
             form.GetType().GetMethod("icoHomeagain_MouseDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .Invoke(form, new object[] { null, null });
-            Assert.True(form.Visible, "state " + form.WindowState);
+            Assert.True(form.Visible);
             Forms.Click(form, "cmdCapture");
             int[] ports = { ((IPEndPoint)connection[0].Client.LocalEndPoint).Port, ((IPEndPoint)connection[1].Client.LocalEndPoint).Port };
             connection[0].Close();
