@@ -47,6 +47,7 @@ namespace homeagain.Tests
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             thread.Join();
+            Directory.Delete(folder, true);
             if (failure != null)
             {
                 throw new Exception(failure.Message, failure);
