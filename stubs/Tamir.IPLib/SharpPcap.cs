@@ -37,7 +37,6 @@ namespace Tamir.IPLib
         internal PcapDevice(global::SharpPcap.LibPcap.LibPcapLiveDevice dev)
         {
             this.dev = dev;
-            dev.OnPacketArrival += dev_OnPacketArrival;
         }
 
         /// <summary>
@@ -66,8 +65,12 @@ namespace Tamir.IPLib
             }
         }
 
+        /// <summary>
+        /// SharpPcap drops the device's handlers when it is closed, so each open subscribes anew.
+        /// </summary>
         public void PcapOpen(bool promiscuous, int readTimeout)
         {
+            dev.OnPacketArrival += dev_OnPacketArrival;
             dev.Open(new global::SharpPcap.DeviceConfiguration { Mode = promiscuous ? global::SharpPcap.DeviceModes.Promiscuous : global::SharpPcap.DeviceModes.None, ReadTimeout = readTimeout });
         }
 
@@ -81,9 +84,14 @@ namespace Tamir.IPLib
             dev.StopCapture();
         }
 
+        /// <summary>
+        /// Drops the callers' handlers as the wrapped device drops its own, so a handler added
+        /// again at the next capture start is called once per packet.
+        /// </summary>
         public void PcapClose()
         {
             dev.Close();
+            PcapOnPacketArrival = null;
         }
 
         // Runs on SharpPcap's capture thread, as the old library's event did.

@@ -80,30 +80,38 @@ namespace homeagain.Tests
             Forms.Click(form, "cmdCapture");
             Assert.False(form.Visible, string.Join("|", Forms.Messages));
             packetsDataSet packets = Forms.Get<packetsDataSet>(form, "packetsDataSet");
+            int before = packets.packetinfo.Rows.Count;
             TcpClient[] connection = Forms.Traffic();
-            Assert.True(Forms.WaitFor(() => packets.packetinfo.Rows.Count >= 4), "rows " + packets.packetinfo.Rows.Count);
+            int[] ports = { ((IPEndPoint)connection[0].Client.LocalEndPoint).Port, ((IPEndPoint)connection[1].Client.LocalEndPoint).Port };
+            // Up to the packet that carries the client's 100 bytes (166 bytes long on lo).
+            Assert.True(Forms.WaitFor(() => packets.packetinfo.Rows.Count >= before + 4 && packets.packetinfo.Select("packetlength = 166 AND destinationport = " + ports[1]).Length > 0), "rows " + packets.packetinfo.Rows.Count);
             form.GetType().GetMethod("icoHomeagain_MouseDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .Invoke(form, new object[] { null, null });
             Assert.True(form.Visible);
             Forms.Click(form, "cmdCapture");
-            int[] ports = { ((IPEndPoint)connection[0].Client.LocalEndPoint).Port, ((IPEndPoint)connection[1].Client.LocalEndPoint).Port };
             connection[0].Close();
             connection[1].Close();
             Assert.Equal("I'm Away", Forms.Get<Button>(form, "cmdCapture").Text);
             return ports;
         }
 
+        /// <summary>
+        /// Two I'm Away / I'm Back rounds in one run, each with a connection of its own.
+        /// </summary>
         [Fact]
         public void AwayAndBackStoresThePacketsAndTheirProcess()
         {
             Forms.Run(() =>
             {
                 main form = Start();
-                int[] ports = Capture(form);
                 string me = Process.GetCurrentProcess().ProcessName;
-                Assert.True((long)Forms.Local("SELECT COUNT(*) FROM packetinfo WHERE sourceip = '127.0.0.1' AND destinationip = '127.0.0.1' AND process = '" + me + "'") >= 4);
-                // 100 bytes from client to server: 14 Ethernet, 20 IP and 32 TCP header bytes on lo.
-                Assert.Equal(1L, Forms.Local("SELECT COUNT(*) FROM packetinfo WHERE packetlength = 166 AND soureport = " + ports[0] + " AND destinationport = " + ports[1]));
+                for (int round = 0; round < 2; round++)
+                {
+                    int[] ports = Capture(form);
+                    Assert.True((long)Forms.Local("SELECT COUNT(*) FROM packetinfo WHERE sourceip = '127.0.0.1' AND destinationip = '127.0.0.1' AND process = '" + me + "'") >= 4 * (round + 1));
+                    // 100 bytes from client to server: 14 Ethernet, 20 IP and 32 TCP header bytes on lo.
+                    Assert.Equal(1L, Forms.Local("SELECT COUNT(*) FROM packetinfo WHERE packetlength = 166 AND soureport = " + ports[0] + " AND destinationport = " + ports[1]));
+                }
                 Assert.Equal("No Action", Forms.Local("SELECT action FROM process WHERE procname = '" + me + "'"));
             });
         }
