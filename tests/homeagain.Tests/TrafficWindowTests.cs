@@ -23,6 +23,14 @@ namespace homeagain.Tests
                 homeagain.packetsDataSet packets = Forms.Get<homeagain.packetsDataSet>(window, "packetsDataSet");
                 TcpClient[] connection = Forms.Traffic();
                 int port = ((IPEndPoint)connection[1].Client.LocalEndPoint).Port;
+                // Steady traffic for three seconds while the shown grid paints the rows as they come.
+                for (int i = 0; i < 30; i++)
+                {
+                    connection[0].GetStream().Write(new byte[10], 0, 10);
+                    Thread.Sleep(100);
+                    Application.DoEvents();
+                }
+                Assert.True(window.Visible);
                 Assert.True(Forms.WaitFor(() => packets.packetinfo.Select("destinationport = " + port + " AND packetlength = 166").Length == 1));
                 Forms.Click(window, "cmdStop");
                 int rows = packets.packetinfo.Rows.Count;

@@ -107,6 +107,8 @@ namespace packetsnifferCsharp
                     {
                         packetrecord[7] = "Not Found.";
                     }
+                    // The grid shows this table, so the row is added on the window's thread; synchronously, as packetrecord is reused.
+                    this.Invoke((MethodInvoker)delegate {
                     try
                     {
                         packetsDataSet.packetinfo.LoadDataRow(packetrecord, true);
@@ -120,6 +122,7 @@ namespace packetsnifferCsharp
                         packetsDataSet.packetinfo.LoadDataRow(packetrecord, true);
                     }
                         packetsDataSet.packetinfo.AcceptChanges();
+                    });
                 }
             }
         }
