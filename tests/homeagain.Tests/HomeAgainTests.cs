@@ -36,8 +36,11 @@ namespace homeagain.Tests
             Forms.Run(() =>
             {
                 main form = Start();
+                bool iconDisposed = false;
+                Forms.Get<NotifyIcon>(form, "icoHomeagain").Disposed += (sender, e) => iconDisposed = true;
                 Forms.Click(form, "cmdExit");
                 Assert.True(form.IsDisposed);
+                Assert.True(iconDisposed);
             });
         }
 

@@ -93,6 +93,9 @@ namespace homeagain
         public main()
         {
             InitializeComponent();
+            // Mono's NotifyIcon(container) leaves the icon out of the container; without this the
+            // icon is left to its finalizer, which fails once the display is gone.
+            components.Add(icoHomeagain);
 
             // We only warn here and the form still loads. A later capture start is refused with
             // ERR-D04 or ERR-D02.
