@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Mono.Data.Sqlite;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -52,6 +53,45 @@ namespace homeagain.Tests
             {
                 throw new Exception(failure.Message, failure);
             }
+        }
+
+        /// <summary>
+        /// Starts homeagain.exe as a user does, with homeagain.exe.config, in an application
+        /// domain of its own; once its window is idle the test runs on it, then the window closes
+        /// and Main returns. Data for the test goes in the domain's data.
+        /// </summary>
+        public static void RunHomeAgain(CrossAppDomainDelegate test, params string[] data)
+        {
+            string folder = Path.GetDirectoryName(typeof(Forms).Assembly.Location);
+            AppDomain domain = AppDomain.CreateDomain("homeagain.exe", null, new AppDomainSetup { ApplicationBase = folder, ConfigurationFile = Path.Combine(folder, "homeagain.exe.config") });
+            domain.SetData("test", test);
+            domain.SetData("failure", "homeagain.exe ended before its window was idle");
+            for (int i = 0; i < data.Length; i += 2) domain.SetData(data[i], data[i + 1]);
+            Thread thread = new Thread(() =>
+            {
+                domain.DoCallBack(WhenIdle);
+                domain.ExecuteAssembly(Path.Combine(folder, "homeagain.exe"));
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            string failure = (string)domain.GetData("failure");
+            AppDomain.Unload(domain);
+            Assert.True(failure == null, failure);
+        }
+
+        private static void WhenIdle()
+        {
+            Application.Idle += Idle;
+        }
+
+        private static void Idle(object sender, EventArgs e)
+        {
+            Application.Idle -= Idle;
+            AppDomain.CurrentDomain.SetData("failure", null);
+            try { ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("test"))(); }
+            catch (Exception ex) { AppDomain.CurrentDomain.SetData("failure", ex.ToString()); }
+            Application.OpenForms[0].Close();
         }
 
         private static List<Form> ToList(FormCollection forms)

@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Diagnostics;
 using System.Net;
@@ -44,34 +45,42 @@ namespace homeagain.Tests
             });
         }
 
+        /// <summary>
+        /// Settings >> Save in one run of homeagain.exe is what Settings >> shows in the next run.
+        /// </summary>
         [Fact]
-        public void SettingsSaveStoresThePanelAndAReopenedPanelShowsIt()
+        public void SettingsSaveIsWhatTheNextStartShows()
         {
-            Forms.Run(() =>
-            {
-                int loopback = Forms.Loopback();
-                main form = Start();
-                Forms.Click(form, "cmdConfigure");
-                Forms.Get<ComboBox>(form, "cmbDeviceList").SelectedIndex = loopback;
-                Forms.Get<CheckBox>(form, "chkUpload").Checked = true;
-                Forms.Get<CheckBox>(form, "chkDownload").Checked = false;
-                Forms.Get<TextBox>(form, "txtUsername").Text = "alice";
-                Forms.Get<TextBox>(form, "txtPassword").Text = "secret";
-                Forms.Click(form, "btnSaveConfig");
-                Forms.Click(form, "cmdConfigure");
-                Settings.Default.Reload();
-                Assert.Equal(loopback, Settings.Default.curdevice);
-                Assert.True(Settings.Default.uploadrules);
-                Assert.False(Settings.Default.downloadrules);
-                Assert.Equal("alice", Settings.Default.username);
+            string user = "alice" + Guid.NewGuid().ToString("N");
+            Forms.RunHomeAgain(SaveSettings, "user", user);
+            Forms.RunHomeAgain(ShowSettings, "user", user);
+        }
 
-                Forms.Click(form, "cmdConfigure");
-                Assert.Equal(loopback, Forms.Get<ComboBox>(form, "cmbDeviceList").SelectedIndex);
-                Assert.True(Forms.Get<CheckBox>(form, "chkUpload").Checked);
-                Assert.Equal("secret", Forms.Get<TextBox>(form, "txtPassword").Text);
-                Forms.Click(form, "btnCancelConfig");
-                Assert.Equal("alice", Settings.Default.username);
-            });
+        private static void SaveSettings()
+        {
+            main form = (main)Application.OpenForms[0];
+            Forms.Click(form, "cmdConfigure");
+            Forms.Get<ComboBox>(form, "cmbDeviceList").SelectedIndex = Forms.Loopback();
+            Forms.Get<CheckBox>(form, "chkUpload").Checked = true;
+            Forms.Get<CheckBox>(form, "chkDownload").Checked = false;
+            Forms.Get<TextBox>(form, "txtUsername").Text = (string)AppDomain.CurrentDomain.GetData("user");
+            Forms.Get<TextBox>(form, "txtPassword").Text = "secret";
+            Forms.Click(form, "btnSaveConfig");
+            Forms.Click(form, "cmdConfigure");
+        }
+
+        private static void ShowSettings()
+        {
+            main form = (main)Application.OpenForms[0];
+            Forms.Click(form, "cmdConfigure");
+            Assert.Equal(Forms.Loopback(), Forms.Get<ComboBox>(form, "cmbDeviceList").SelectedIndex);
+            Assert.True(Forms.Get<CheckBox>(form, "chkUpload").Checked);
+            Assert.False(Forms.Get<CheckBox>(form, "chkDownload").Checked);
+            Assert.Equal(AppDomain.CurrentDomain.GetData("user"), Forms.Get<TextBox>(form, "txtUsername").Text);
+            Assert.Equal("secret", Forms.Get<TextBox>(form, "txtPassword").Text);
+            Forms.Get<TextBox>(form, "txtUsername").Text = "bob";
+            Forms.Click(form, "btnCancelConfig");
+            Assert.Equal(AppDomain.CurrentDomain.GetData("user"), Settings.Default.username);
         }
 
         /// <summary>
