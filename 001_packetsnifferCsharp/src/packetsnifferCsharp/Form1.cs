@@ -107,7 +107,8 @@ namespace packetsnifferCsharp
                     {
                         packetrecord[7] = "Not Found.";
                     }
-                    // The grid shows this table, so the row is added on the window's thread; synchronously, as packetrecord is reused.
+                    // The grid shows this table, so the row is added on the window's thread;
+                    // synchronously, since packetrecord is reused for the next packet.
                     this.Invoke((MethodInvoker)delegate {
                     try
                     {
