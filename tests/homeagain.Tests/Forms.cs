@@ -58,15 +58,15 @@ namespace homeagain.Tests
         /// <summary>
         /// Starts homeagain.exe as a user does, with homeagain.exe.config, in an application
         /// domain of its own; once its window is idle the test runs on it, then the window closes
-        /// and Main returns. Data for the test goes in the domain's data.
+        /// and Main returns. The test finds the user name in the domain's data.
         /// </summary>
-        public static void RunHomeAgain(CrossAppDomainDelegate test, params string[] data)
+        public static void RunHomeAgain(CrossAppDomainDelegate test, string user)
         {
             string folder = Path.GetDirectoryName(typeof(Forms).Assembly.Location);
             AppDomain domain = AppDomain.CreateDomain("homeagain.exe", null, new AppDomainSetup { ApplicationBase = folder, ConfigurationFile = Path.Combine(folder, "homeagain.exe.config") });
             domain.SetData("test", test);
             domain.SetData("failure", "homeagain.exe ended before its window was idle");
-            for (int i = 0; i < data.Length; i += 2) domain.SetData(data[i], data[i + 1]);
+            domain.SetData("user", user);
             Thread thread = new Thread(() =>
             {
                 domain.DoCallBack(WhenIdle);

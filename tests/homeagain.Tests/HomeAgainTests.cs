@@ -52,8 +52,8 @@ namespace homeagain.Tests
         public void SettingsSaveIsWhatTheNextStartShows()
         {
             string user = "alice" + Guid.NewGuid().ToString("N");
-            Forms.RunHomeAgain(SaveSettings, "user", user);
-            Forms.RunHomeAgain(ShowSettings, "user", user);
+            Forms.RunHomeAgain(SaveSettings, user);
+            Forms.RunHomeAgain(ShowSettings, user);
         }
 
         private static void SaveSettings()
