@@ -126,17 +126,25 @@ namespace homeagain.Tests
         }
 
         /// <summary>
-        /// Waits, pumping messages, until the condition holds or five seconds pass.
+        /// Waits, pumping messages, until the condition holds or five seconds pass. A condition
+        /// that reads a table while the capture thread adds to it may throw; it is asked again.
         /// </summary>
         public static bool WaitFor(Func<bool> condition)
         {
             DateTime end = DateTime.Now.AddSeconds(5);
-            while (!condition() && DateTime.Now < end)
+            while (!Holds(condition))
             {
+                if (DateTime.Now >= end) return false;
                 Application.DoEvents();
                 Thread.Sleep(50);
             }
-            return condition();
+            return true;
+        }
+
+        private static bool Holds(Func<bool> condition)
+        {
+            try { return condition(); }
+            catch (InvalidOperationException) { return false; }
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Windows.Forms;
@@ -97,14 +98,22 @@ namespace homeagain.Tests
             int[] ports = { ((IPEndPoint)connection[0].Client.LocalEndPoint).Port, ((IPEndPoint)connection[1].Client.LocalEndPoint).Port };
             // Up to the packet that carries the client's 100 bytes (166 bytes long on lo).
             Assert.True(Forms.WaitFor(() => packets.packetinfo.Rows.Count >= before + 4 && packets.packetinfo.Select("packetlength = 166 AND destinationport = " + ports[1]).Length > 0), "rows " + packets.packetinfo.Rows.Count);
-            form.GetType().GetMethod("icoHomeagain_MouseDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Invoke(form, new object[] { null, null });
-            Assert.True(form.Visible);
-            Forms.Click(form, "cmdCapture");
+            Back(form);
             connection[0].Close();
             connection[1].Close();
             Assert.Equal("I'm Away", Forms.Get<Button>(form, "cmdCapture").Text);
             return ports;
+        }
+
+        /// <summary>
+        /// The tray icon's double-click, then I'm Back.
+        /// </summary>
+        private static void Back(main form)
+        {
+            form.GetType().GetMethod("icoHomeagain_MouseDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(form, new object[] { null, null });
+            Assert.True(form.Visible);
+            Forms.Click(form, "cmdCapture");
         }
 
         /// <summary>
@@ -126,6 +135,50 @@ namespace homeagain.Tests
                 }
                 Assert.Equal("No Action", Forms.Local("SELECT action FROM process WHERE procname = '" + me + "'"));
             });
+        }
+
+        /// <summary>
+        /// The reset of a port that no process holds is recorded as "Unknown", not under the process
+        /// of the packet before it; a host name too long for its column is stored cut to 50. The
+        /// long name is 127.0.0.2's in /etc/hosts for the test's run.
+        /// </summary>
+        [Fact]
+        public void AwayStoresAnUnheldPortAsUnknownAndALongHostNameCut()
+        {
+            string hosts = File.ReadAllText("/etc/hosts");
+            File.AppendAllText("/etc/hosts", "\n127.0.0.2 " + new string('h', 60) + "\n");
+            try
+            {
+                Forms.Run(() =>
+                {
+                    main form = Start();
+                    Settings.Default.curdevice = Forms.Loopback();
+                    Forms.Click(form, "cmdCapture");
+                    TcpClient[] connection = Forms.Traffic();
+                    TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+                    listener.Start();
+                    int closed = ((IPEndPoint)listener.LocalEndpoint).Port;
+                    listener.Stop();
+                    Assert.Throws<SocketException>(() => new TcpClient().Connect(IPAddress.Loopback, closed));
+                    listener = new TcpListener(IPAddress.Parse("127.0.0.2"), 0);
+                    listener.Start();
+                    TcpClient client = new TcpClient(new IPEndPoint(IPAddress.Loopback, 0));
+                    client.Connect((IPEndPoint)listener.LocalEndpoint);
+                    packetsDataSet packets = Forms.Get<packetsDataSet>(form, "packetsDataSet");
+                    Assert.True(Forms.WaitFor(() => packets.packetinfo.Select("soureport = " + closed).Length > 0 && packets.packetinfo.Select("destinationip = '127.0.0.2'").Length > 0));
+                    Back(form);
+                    client.Close();
+                    listener.Stop();
+                    connection[0].Close();
+                    connection[1].Close();
+                    Assert.Equal("Unknown", Forms.Local("SELECT process FROM packetinfo WHERE soureport = " + closed));
+                    Assert.Equal(new string('h', 50), Forms.Local("SELECT destinationhost FROM packetinfo WHERE destinationip = '127.0.0.2'"));
+                });
+            }
+            finally
+            {
+                File.WriteAllText("/etc/hosts", hosts);
+            }
         }
 
         [Fact]

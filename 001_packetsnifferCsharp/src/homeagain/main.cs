@@ -149,6 +149,10 @@ namespace homeagain
 
                     // destinationport
                     packetrecord[5] = tcpPacket.DestinationPort;
+
+                    // Reset for each packet, so a port that no listed connection holds is recorded as
+                    // unknown.
+                    check = "Unknown";
                     
                     // check if the packet is outgoing or incoming to determine which port on the user's end
                     // the packet is being recieved on
@@ -156,7 +160,7 @@ namespace homeagain
                     {
                         // If the packet is outgoing, determine which socket on our computer the packet is outgoing from.
 
-                        for (int x = 1; x < processlist.Count; x++)
+                        for (int x = 0; x < processlist.Count; x++)
                         {
                             // Ports are compared as strings, so the packet's port and the
                             // connection's port match whatever their numeric types. If several
@@ -197,7 +201,7 @@ namespace homeagain
                     {
                         // If the packet is incoming, determine what socket will recieve the packet.
 
-                        for (int x = 1; x < processlist.Count; x++)
+                        for (int x = 0; x < processlist.Count; x++)
                         {
                             if (packetrecord[5].ToString() == processlist[x].Local.Port.ToString())
                             {
@@ -254,7 +258,7 @@ namespace homeagain
                             packetrecord[7] = packetrecord[7].ToString().Substring(0, 50);
                         }
 
-                        this.packetsDataSet.packetinfo.LoadDataRow(packetrecord, true);
+                        this.packetsDataSet.packetinfo.LoadDataRow(packetrecord, false);
                     }
 
                     // First we check if there's something in the table identifying our unknown process
