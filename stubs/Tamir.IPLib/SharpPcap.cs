@@ -84,14 +84,9 @@ namespace Tamir.IPLib
             dev.StopCapture();
         }
 
-        /// <summary>
-        /// Drops the callers' handlers as the wrapped device drops its own, so a handler added
-        /// again at the next capture start is called once per packet.
-        /// </summary>
         public void PcapClose()
         {
             dev.Close();
-            PcapOnPacketArrival = null;
         }
 
         // Runs on SharpPcap's capture thread, as the old library's event did.

@@ -40,6 +40,22 @@ namespace homeagain.Tests
                 Application.DoEvents();
                 Assert.Equal(rows, packets.packetinfo.Rows.Count);
                 Assert.Equal("127.0.0.1", packets.packetinfo.Rows[0]["sourceip"]);
+
+                // A second round, with Capture pressed twice, still adds each packet once.
+                Forms.Click(window, "cmdCapture");
+                Forms.Click(window, "cmdCapture");
+                connection = Forms.Traffic();
+                port = ((IPEndPoint)connection[1].Client.LocalEndPoint).Port;
+                Assert.True(Forms.WaitFor(() => packets.packetinfo.Select("destinationport = " + port + " AND packetlength = 166").Length > 0));
+                for (int i = 0; i < 10; i++)
+                {
+                    Thread.Sleep(50);
+                    Application.DoEvents();
+                }
+                Forms.Click(window, "cmdStop");
+                connection[0].Close();
+                connection[1].Close();
+                Assert.Single(packets.packetinfo.Select("destinationport = " + port + " AND packetlength = 166"));
             });
         }
 

@@ -331,6 +331,8 @@ namespace homeagain
                         // Throws when the saved index is past the end of the device list, which
                         // lands in the ERR-D02 message below.
                         device = devices[devicenum];
+                        // Taken off first, so a handler left from an earlier start is not added twice.
+                        device.PcapOnPacketArrival -= new SharpPcap.PacketArrivalEvent(device_PcapOnPacketArrival);
                         device.PcapOnPacketArrival += new SharpPcap.PacketArrivalEvent(device_PcapOnPacketArrival);
                         // Pcap is an IpLib handler that manipulates the program's core.
                         // There is little documentation on this object.  Changing the parameter

@@ -49,9 +49,13 @@ namespace packetsnifferCsharp
 
         private void cmdCapture_Click(object sender, EventArgs e)
         {
+            // A capture still running, on this adapter or another, is stopped first.
+            cmdStop_Click(sender, e);
             try
             {
                 device = devices[devicenum];
+                // Taken off first, so a handler left from an earlier start is not added twice.
+                device.PcapOnPacketArrival -= new SharpPcap.PacketArrivalEvent(device_PcapOnPacketArrival);
                 device.PcapOnPacketArrival += new SharpPcap.PacketArrivalEvent(device_PcapOnPacketArrival);
                 device.PcapOpen(true, 1000);
                 device.PcapStartCapture();
