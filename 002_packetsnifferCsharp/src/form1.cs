@@ -57,6 +57,8 @@ namespace packetsnifferCsharp
         {
             if (disposing && (components != null))
             {
+                // A capture still running when the window closes is stopped with it.
+                cmdStop_Click(this, EventArgs.Empty);
                 components.Dispose();
             }
             base.Dispose(disposing);
@@ -296,7 +298,11 @@ namespace packetsnifferCsharp
             {
                 return;
             }
+            // A capture still running, on this adapter or another, is stopped first.
+            cmdStop_Click(sender, e);
             device = devices[devicenum];
+            // Taken off first, so a handler left from an earlier start is not added twice.
+            device.PcapOnPacketArrival -= device_PcapOnPacketArrival;
             device.PcapOnPacketArrival += device_PcapOnPacketArrival;
             device.PcapOpen(true, 1000);
             device.PcapStartCapture();
@@ -352,8 +358,12 @@ namespace packetsnifferCsharp
                     {
                         packetrecord[7] = "Not Found.";
                     }
+                    // The grid shows this table, so the row is added on the window's thread;
+                    // synchronously, since packetrecord is reused for the next packet.
+                    this.Invoke((MethodInvoker)delegate {
                     this.packetsDataSet.packetinfo.LoadDataRow(packetrecord, true);
                     this.packetsDataSet.AcceptChanges();
+                    });
                 }
             }
         }

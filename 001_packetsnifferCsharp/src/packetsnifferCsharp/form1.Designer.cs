@@ -15,6 +15,8 @@ namespace packetsnifferCsharp
         {
             if (disposing && (components != null))
             {
+                // A capture still running when the window closes is stopped with it.
+                cmdStop_Click(this, System.EventArgs.Empty);
                 components.Dispose();
             }
             base.Dispose(disposing);
