@@ -29,8 +29,7 @@ namespace packetsnifferCsharp
         {
             InitializeComponent();
 
-            String s = Tamir.IPLib.Version.GetVersionString();
-            lblversion.Text = s;
+            lblversion.Text = Tamir.IPLib.Version.GetVersionString();
 
             if (devices.Count < 1)
             {

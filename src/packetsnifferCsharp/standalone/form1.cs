@@ -43,8 +43,7 @@ namespace packetsnifferCsharp
         public form1()
         {
             InitializeComponent();
-            String veriziyonuString = Tamir.IPLib.Version.GetVersionString();
-            lblversion.Text = veriziyonuString;
+            lblversion.Text = Tamir.IPLib.Version.GetVersionString();
 
             // Field initializers run before this body, so devices is already filled; items are
             // added in device order, keeping combo index equal to device index.
