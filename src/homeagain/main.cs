@@ -177,8 +177,8 @@ namespace homeagain
                         // This would be much more specific if we weren't considering
                         // multi-user systems.  In those cases, networking by and large
                         // usually only takes place in the context of a single user.
-                        packetrecord[6] = SystemInformation.UserName.ToString() + "@"
-                                        + SystemInformation.UserDomainName.ToString();
+                        packetrecord[6] = SystemInformation.UserName + "@"
+                                        + SystemInformation.UserDomainName;
 
                         // Hostname of destination (if there is one.)
                         try
@@ -212,8 +212,8 @@ namespace homeagain
 
                         // Once again, we have to assume that this stuff will happen in the context
                         // of the current user, without performing extensive checks on the system.
-                        packetrecord[7] = SystemInformation.UserName.ToString() + "@"
-                                        + SystemInformation.UserDomainName.ToString();
+                        packetrecord[7] = SystemInformation.UserName + "@"
+                                        + SystemInformation.UserDomainName;
 
                         // Hostname of source.
                         try
@@ -841,8 +841,8 @@ namespace homeagain
 
             // We can just save the values of the username and password from 
             // text fields to the settings objects.
-            homeagain.Properties.Settings.Default.username = txtUsername.Text.ToString();
-            homeagain.Properties.Settings.Default.password = txtPassword.Text.ToString();
+            homeagain.Properties.Settings.Default.username = txtUsername.Text;
+            homeagain.Properties.Settings.Default.password = txtPassword.Text;
 
             // Save all the changes we just made to the settings object.
             homeagain.Properties.Settings.Default.Save();
