@@ -31,7 +31,7 @@ namespace homeagain
 
         // Necessary variables for various functions. Self-explanatory.
         // These variables are all of necessity to the same functions.
-        private object check = "Unknown";
+        private object processname = "Unknown";
         /// <summary>
         /// Shared by every remote and local query in cmdSave_Click; each step overwrites it before
         /// use.
@@ -152,7 +152,7 @@ namespace homeagain
 
                     // Reset for each packet, so a port that no listed connection holds is recorded as
                     // unknown.
-                    check = "Unknown";
+                    processname = "Unknown";
                     
                     // check if the packet is outgoing or incoming to determine which port on the user's end
                     // the packet is being recieved on
@@ -168,7 +168,7 @@ namespace homeagain
                             if (packetrecord[3].ToString() == processlist[x].Local.Port.ToString())
                             {
                                 // Whoo hoo! We found the process the packet is coming from.
-                                check = processlist[x].ProcessName;
+                                processname = processlist[x].ProcessName;
                             }
                         }
 
@@ -206,7 +206,7 @@ namespace homeagain
                             if (packetrecord[5].ToString() == processlist[x].Local.Port.ToString())
                             {
                                 // Whoo hoo! We found the destination process!
-                                check = processlist[x].ProcessName;
+                                processname = processlist[x].ProcessName;
                             }
                         }
 
@@ -230,7 +230,7 @@ namespace homeagain
                     }
 
                     // process
-                    packetrecord[8] = check;
+                    packetrecord[8] = processname;
 
                     // SchemaException happens when you try and put too long of an object in the database - so
                     // the strings are cut down to 50 characters if they are larger than expected
