@@ -6,7 +6,7 @@ namespace packetsnifferCsharp
     static class Program
     {
         /// <summary>
-        /// Ponto de entrada principal para o aplicativo.
+        /// The main entry point for the application.
         /// </summary>
         [STAThread]
         static void Main()
