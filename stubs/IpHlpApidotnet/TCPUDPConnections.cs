@@ -31,7 +31,7 @@ namespace IpHlpApidotnet
         }
 
         /// <summary>
-        /// Reads the TCP table anew, in the order the kernel lists it.
+        /// Reads the TCP table anew, in the order the kernel lists it: the sockets a process holds.
         /// </summary>
         public void GetTcpConnections()
         {
@@ -53,7 +53,11 @@ namespace IpHlpApidotnet
                         continue;
                     }
                     string owner;
-                    owners.TryGetValue(fields[9], out owner);
+                    // A socket that no process holds any more (closing, or in TIME_WAIT) has no name to give.
+                    if (!owners.TryGetValue(fields[9], out owner))
+                    {
+                        continue;
+                    }
                     list.Add(new TCPUDPConnection { Local = ParseEndPoint(fields[1]), ProcessName = owner });
                 }
             }

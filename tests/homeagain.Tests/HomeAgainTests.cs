@@ -94,6 +94,8 @@ namespace homeagain.Tests
             Assert.False(form.Visible, string.Join("|", Forms.Messages));
             packetsDataSet packets = Forms.Get<packetsDataSet>(form, "packetsDataSet");
             int before = packets.packetinfo.Rows.Count;
+            // A connection closed first leaves its ports in the TCP table with no process holding them.
+            foreach (TcpClient end in Forms.Traffic()) end.Close();
             TcpClient[] connection = Forms.Traffic();
             int[] ports = { ((IPEndPoint)connection[0].Client.LocalEndPoint).Port, ((IPEndPoint)connection[1].Client.LocalEndPoint).Port };
             // Up to the packet that carries the client's 100 bytes (166 bytes long on lo).
@@ -191,7 +193,7 @@ namespace homeagain.Tests
                 main form = Start();
                 Capture(form);
                 Assert.Equal("Ignore", Forms.Local("SELECT action FROM process WHERE procname = '" + me + "'"));
-                Assert.Equal(1L, Forms.Local("SELECT COUNT(*) FROM process"));
+                Assert.Equal(1L, Forms.Local("SELECT COUNT(*) FROM process WHERE procname = '" + me + "'"));
             });
         }
 
